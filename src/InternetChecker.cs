@@ -44,7 +44,7 @@ public class InternetChecker : MonoBehaviour
         if (www.error != null)
         {
                 UpdateState(false);
-            if (GuiController.Instance.GetCurrentState() == GuiState.LEVEL)
+            if (GuiController.Instance.GetCurrentState() == GuiState.Gameplay)
             {
                 yield return new WaitForSeconds(2f);
                 CheckInternet();

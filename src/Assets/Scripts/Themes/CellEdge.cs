@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Themes
+{
+    public enum CellEdge
+    {
+        Up,
+        Down,
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Themes
+{
+    public enum CellSide
+    {
+        Left,
+        Top,
+        Right
+    }
+}

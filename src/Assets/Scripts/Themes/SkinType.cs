@@ -1,0 +1,10 @@
+namespace Assets.Scripts.Themes
+{
+    public enum SkinType
+    {
+        Pig,
+        Cow,
+        Sheep,
+        Chicken
+    }
+}

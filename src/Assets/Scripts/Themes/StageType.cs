@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Themes
+{
+    public enum StageType
+    {
+        Canyon,
+        Forest,
+        Snow
+    }
+}

@@ -1,0 +1,37 @@
+// Stands in for TextMeshPro's text components (TMPro.TMP_Text and TextMeshProUGUI): they keep their text, font size
+// and colour; nothing is drawn.
+using UnityEngine;
+
+namespace TMPro
+{
+    public class TMP_Text : MonoBehaviour
+    {
+        [SerializeField] private string m_text = string.Empty;
+        [SerializeField] private float m_fontSize = 36f;
+        [SerializeField] private Color m_fontColor = Color.white;
+
+        public string text
+        {
+            get => m_text;
+            set => m_text = value ?? string.Empty;
+        }
+
+        public float fontSize
+        {
+            get => m_fontSize;
+            set => m_fontSize = value;
+        }
+
+        public Color color
+        {
+            get => m_fontColor;
+            set => m_fontColor = value;
+        }
+
+        public void SetText(string text) => this.text = text;
+    }
+
+    public class TextMeshProUGUI : TMP_Text
+    {
+    }
+}

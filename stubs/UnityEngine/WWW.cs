@@ -1,0 +1,47 @@
+// Plain stand-in for Unity's engine: WWW, a real HTTP GET that never leaves this machine. GAME_WWW_BASE (a loopback address,
+// e.g. http://127.0.0.1:8080) replaces the url's scheme, host and port; without it the request fails at once with "no network".
+using System;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+    public class WWW : IDisposable
+    {
+        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        volatile bool done;
+
+        public string url { get; }
+        public string error { get; private set; }
+        public string text { get; private set; } = "";
+        public bool isDone => done;
+
+        public WWW(string url)
+        {
+            this.url = url;
+            var baseUrl = Environment.GetEnvironmentVariable("GAME_WWW_BASE");
+            if (string.IsNullOrEmpty(baseUrl) || !Uri.TryCreate(baseUrl, UriKind.Absolute, out var b) || !b.IsLoopback
+                || !Uri.TryCreate(url, UriKind.Absolute, out var u))
+            {
+                error = "no network";
+                done = true;
+                return;
+            }
+            Task.Run(() => Get(baseUrl.TrimEnd('/') + u.PathAndQuery));
+        }
+
+        async Task Get(string target)
+        {
+            try
+            {
+                using var response = await client.GetAsync(target);
+                text = await response.Content.ReadAsStringAsync();
+                if (!response.IsSuccessStatusCode) error = $"{(int)response.StatusCode} {response.ReasonPhrase}";
+            }
+            catch (Exception e) { error = e.Message; }
+            done = true;
+        }
+
+        public void Dispose() { }
+    }
+}
