@@ -237,6 +237,8 @@ namespace Assets.Scripts.Level
 				}
 			}
 
+			Debug.LogFormat("Chunk Generator::{0} <- {1}, z {2}, height {3}, stage {4}", chunkMap.name, template.header, chunkZ,
+				chunkHeight, ThemesLocator.GetCurrentStageData().stageType);
 			chunksGenerated++;
 			previousChunkHeight = chunkHeight;
 			EventsManager.ChunkGenerated(chunkMap.transform.position);
@@ -300,7 +302,8 @@ namespace Assets.Scripts.Level
 
 		/// <summary>
 		/// Run chunks: the cubes lie in a trail the player can follow, coins in short lines along a
-		/// lane, the rest on random free cells; nothing goes in the first row.
+		/// lane, chests and bonuses beside the trail, obstacles on random free cells; nothing goes
+		/// in the first row.
 		/// </summary>
 		private static void PlaceItems(Cell[,] cells, ChunkParameters parameters)
 		{
@@ -310,23 +313,26 @@ namespace Assets.Scripts.Level
 					if (cells[x, z].cellType == CellType.Empty)
 						free.Add(new GridIndex(x, z));
 
-			PlaceTrail(cells, free, parameters.cubesAmount);
+			List<GridIndex> trail = PlaceTrail(cells, free, parameters.cubesAmount);
 			PlaceLines(cells, free, CellType.Coin, parameters.coinsAmount);
-			PlaceSingles(cells, free, CellType.Chest, parameters.chestAmount);
-			PlaceSingles(cells, free, CellType.RollingObstacle, parameters.rollingObstaclesAmount);
-			PlaceSingles(cells, free, CellType.TrapObstacle, parameters.trapObstaclesAmount + parameters.obstaclesAmount);
-			PlaceSingles(cells, free, CellType.ShovelBonus, parameters.shovelBonusAmount);
-			PlaceSingles(cells, free, CellType.SlowMotionBonus, parameters.slowMotionBonusAmount);
-			PlaceSingles(cells, free, CellType.GhostBonus, parameters.ghostBonusAmount);
+
+			var beside = free.FindAll(cell => trail.Exists(t => t.Row == cell.Row && Math.Abs(t.Column - cell.Column) == 1));
+			PlaceSingles(cells, free, beside, CellType.Chest, parameters.chestAmount);
+			PlaceSingles(cells, free, beside, CellType.ShovelBonus, parameters.shovelBonusAmount);
+			PlaceSingles(cells, free, beside, CellType.SlowMotionBonus, parameters.slowMotionBonusAmount);
+			PlaceSingles(cells, free, beside, CellType.GhostBonus, parameters.ghostBonusAmount);
+			PlaceSingles(cells, free, free, CellType.RollingObstacle, parameters.rollingObstaclesAmount);
+			PlaceSingles(cells, free, free, CellType.TrapObstacle, parameters.trapObstaclesAmount + parameters.obstaclesAmount);
 		}
 
 		/// <summary>
 		/// One cube a row up the middle lane, stepping aside around whatever blocks it and drifting
-		/// back a lane a row; cubes left over when the rows run out go in lines.
+		/// back a lane a row; cubes left over when the rows run out go in lines. Returns the trail.
 		/// </summary>
-		private static void PlaceTrail(Cell[,] cells, List<GridIndex> free, int amount)
+		private static List<GridIndex> PlaceTrail(Cell[,] cells, List<GridIndex> free, int amount)
 		{
 			const int middle = ChunkWidth / 2;
+			var trail = new List<GridIndex>();
 			int lane = middle;
 			for (int z = 1; z < cells.GetLength(1) && amount > 0; z++)
 			{
@@ -342,11 +348,13 @@ namespace Assets.Scripts.Level
 				}
 
 				cells[lane, z].cellType = CellType.Cube;
+				trail.Add(new GridIndex(lane, z));
 				free.Remove(new GridIndex(lane, z));
 				amount--;
 			}
 
 			PlaceLines(cells, free, CellType.Cube, amount);
+			return trail;
 		}
 
 		private static int NearestEmptyLane(Cell[,] cells, int lane, int z)
@@ -380,13 +388,19 @@ namespace Assets.Scripts.Level
 			}
 		}
 
-		private static void PlaceSingles(Cell[,] cells, List<GridIndex> free, CellType cellType, int amount)
+		/// <summary>
+		/// Puts the items on random cells of candidates (a part of free), then of free once those
+		/// run out.
+		/// </summary>
+		private static void PlaceSingles(Cell[,] cells, List<GridIndex> free, List<GridIndex> candidates, CellType cellType, int amount)
 		{
 			for (; amount > 0 && free.Count > 0; amount--)
 			{
-				int index = Random.Range(0, free.Count);
-				cells[free[index].Column, free[index].Row].cellType = cellType;
-				free.RemoveAt(index);
+				List<GridIndex> from = candidates.Count > 0 ? candidates : free;
+				GridIndex cell = from[Random.Range(0, from.Count)];
+				cells[cell.Column, cell.Row].cellType = cellType;
+				free.Remove(cell);
+				candidates.Remove(cell);
 			}
 		}
 

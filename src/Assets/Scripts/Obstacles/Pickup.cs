@@ -70,6 +70,7 @@ namespace Assets.Scripts.Obstacles
 
 		private static void BuryPitsAhead()
 		{
+			int buried = 0;
 			for (int lane = -1; lane <= 1; lane++)
 			{
 				var pits = PlayerMapLinker.Instance.GetNearToPlayerPits(lane, ShovelDepth);
@@ -77,8 +78,12 @@ namespace Assets.Scripts.Obstacles
 					continue;
 
 				foreach (PitObstacleController pit in pits)
-					pit.Bury();
+				{
+					if (pit.Bury())
+						buried++;
+				}
 			}
+			Debug.LogFormat("Shovel::Buried {0} pits ahead", buried);
 		}
 	}
 }

@@ -51,12 +51,12 @@ namespace Assets.Scripts.Obstacles
 
 		/// <summary>
 		/// Fills the pit with ground (the shovel bonus); the left neighbour's ground mesh loses its
-		/// pit edge as well.
+		/// pit edge as well. False when it was filled already.
 		/// </summary>
-		public void Bury()
+		public bool Bury()
 		{
 			if (filled)
-				return;
+				return false;
 
 			filled = true;
 			ChunkMap chunkMap = transform.parent.GetComponent<ChunkMap>();
@@ -64,6 +64,7 @@ namespace Assets.Scripts.Obstacles
 			ShovelEffectHelper shovelEffect = chunkMap.DefineGroundMeshForShovelBonus(cellPosition, chunkMap.DefineGroundMesh(cellPosition));
 			meshFilter.mesh = shovelEffect.buriedObstacleMesh;
 			shovelEffect.SetNewMeshToNeighbor();
+			return true;
 		}
 	}
 }

@@ -113,7 +113,7 @@ namespace Assets.Scripts.Player
         {
             // A very small release delta snaps to the nearest lane. A larger one snaps toward the
             // side of the latest drag, so 3.2 moving right goes to 4, not 3.
-            if (delta < 0.1f)
+            if (Mathf.Abs(delta) < 0.1f)
                 TargetPositionX = Mathf.RoundToInt(Position.x);
             else
             {

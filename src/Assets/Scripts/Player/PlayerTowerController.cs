@@ -24,8 +24,8 @@ namespace Assets.Scripts.Player
         /// </summary>
         public static CellType lastObstacle;
 
-        [SerializeField] private int startCubesCount = 3;
-        [SerializeField] private float ghostDuration = 5f;
+        [SerializeField] private int startCubesCount = 5;
+        [SerializeField] private float ghostDuration = 3f;
         /// <summary>
         /// How far the ghost bubble lifts the tower's model.
         /// </summary>
@@ -156,6 +156,7 @@ namespace Assets.Scripts.Player
 
         private void OnGhostCollected(Transform bubble)
         {
+            Debug.Log("Player Tower::Ghost bubble: invincible");
             invincible = true;
             ghostTimeLeft = ghostDuration;
             model.localPosition = new Vector3(0, ghostLift, 0);
@@ -165,7 +166,10 @@ namespace Assets.Scripts.Player
         private void EndGhost(bool playEffect)
         {
             if (playEffect)
+            {
+                Debug.Log("Player Tower::Ghost bubble gone");
                 ghostEffect.PlayLostEffect();
+            }
 
             invincible = false;
             ghostTimeLeft = 0;

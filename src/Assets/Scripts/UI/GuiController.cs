@@ -548,6 +548,15 @@ namespace Assets.Scripts.UI
 			this.moreAppsBtn.ShowButton(InternetChecker.InternetAvaiable && PsdkSingleton<PsdkWrapper>.Instance.IsLocationReady("moreApps"));
 		}
 
+        private void Update()
+        {
+            // The platform back key (Escape on Android) reaches the game only here.
+            if (Input.GetKeyDown(KeyCode.Escape))
+            {
+                this.HandleBackButton();
+            }
+        }
+
         public void HandleBackButton()
         {
             // Back pauses during gameplay, resumes from pause, quits from the start menu, and goes
