@@ -1,83 +1,21 @@
-using System;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
-using UnityEngine;
 
 namespace Assets.Scripts.Tools
 {
     /// <summary>
-    /// Stores each object with the BinaryFormatter in a file: at a full path, under the persistent
-    /// data path, or under the project's Resources folder. T must be [Serializable].
+    /// Stores each object with the BinaryFormatter in a file. T must be [Serializable].
     /// </summary>
-    public class BinarySerializer : ISerializer
+    public class BinarySerializer : FileSerializer
     {
-        /// <summary>
-        /// Creates the folder if needed. Failures are logged and not rethrown.
-        /// </summary>
-        public void Serialize<T>(string fullFilePath, T data)
+        protected override void Write<T>(Stream stream, T data)
         {
-            try
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(fullFilePath)));
-                using (var stream = File.Create(fullFilePath))
-                {
-                    new BinaryFormatter().Serialize(stream, data);
-                }
-            }
-            catch (Exception e)
-            {
-                Debug.LogError($"Failed to save data: {e}");
-            }
+            new BinaryFormatter().Serialize(stream, data);
         }
 
-        public void SerializeToPersistentData<T>(string fileName, T data)
+        protected override T Read<T>(Stream stream)
         {
-            Serialize(Path.Combine(Application.persistentDataPath, fileName), data);
-        }
-
-        public void SerializeToResources<T>(string fileName, T data)
-        {
-            Serialize(Path.Combine(Application.dataPath, "Resources", fileName), data);
-        }
-
-        /// <summary>
-        /// A missing file returns false without logging. A file that does not hold a T logs an
-        /// error and also returns false.
-        /// </summary>
-        public bool TryDeserialize<T>(string fullFilePath, out T result)
-        {
-            result = default;
-            if (!File.Exists(fullFilePath))
-            {
-                return false;
-            }
-
-            try
-            {
-                using (var stream = File.OpenRead(fullFilePath))
-                {
-                    result = (T)new BinaryFormatter().Deserialize(stream);
-                }
-            }
-            catch (Exception e)
-            {
-                Debug.LogError($"Failed to deserialize. Reason: {e.Message}");
-                result = default;
-                return false;
-            }
-
-            return true;
-        }
-
-        public bool TryDeserializeFromPersistentData<T>(string fileName, out T result)
-        {
-            return TryDeserialize(Path.Combine(Application.persistentDataPath, fileName), out result);
-        }
-
-        public T DeserializeFromResources<T>(string fileName)
-        {
-            TryDeserialize(Path.Combine(Application.dataPath, "Resources", fileName), out T result);
-            return result;
+            return (T)new BinaryFormatter().Deserialize(stream);
         }
     }
 }

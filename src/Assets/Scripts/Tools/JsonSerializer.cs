@@ -1,82 +1,27 @@
-using System;
 using System.IO;
 using UnityEngine;
 
 namespace Assets.Scripts.Tools
 {
     /// <summary>
-    /// Stores each object as pretty-printed JSON in a file: at a full path, under the persistent
-    /// data path, or under the project's Resources folder.
+    /// Stores each object as pretty-printed JSON in a file.
     /// </summary>
-    public class JsonSerializer : ISerializer
+    public class JsonSerializer : FileSerializer
     {
-        /// <summary>
-        /// Creates the folder if needed. Failures are logged and not rethrown.
-        /// </summary>
-        public void Serialize<T>(string fullFilePath, T data)
+        protected override void Write<T>(Stream stream, T data)
         {
-            try
+            using (var writer = new StreamWriter(stream))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(fullFilePath)));
-                File.WriteAllText(fullFilePath, JsonUtility.ToJson(data, true));
-            }
-            catch (Exception e)
-            {
-                Debug.LogError($"Failed to save data: {e}");
+                writer.Write(JsonUtility.ToJson(data, true));
             }
         }
 
-        public void SerializeToPersistentData<T>(string fileName, T data)
+        protected override T Read<T>(Stream stream)
         {
-            Serialize(Path.Combine(Application.persistentDataPath, fileName), data);
-        }
-
-        public void SerializeToResources<T>(string fileName, T data)
-        {
-            Serialize(Path.Combine(Application.dataPath, "Resources", fileName), data);
-        }
-
-        /// <summary>
-        /// A missing or empty file returns false without logging. Parse failures log an error and
-        /// also return false.
-        /// </summary>
-        public bool TryDeserialize<T>(string fullFilePath, out T result)
-        {
-            result = default;
-            if (!File.Exists(fullFilePath))
+            using (var reader = new StreamReader(stream))
             {
-                return false;
+                return JsonUtility.FromJson<T>(reader.ReadToEnd());
             }
-
-            try
-            {
-                var json = File.ReadAllText(fullFilePath);
-                if (string.IsNullOrEmpty(json))
-                {
-                    return false;
-                }
-
-                result = JsonUtility.FromJson<T>(json);
-            }
-            catch (Exception e)
-            {
-                Debug.LogError($"Failed to deserialize. Reason: {e.Message}");
-                result = default;
-                return false;
-            }
-
-            return true;
-        }
-
-        public bool TryDeserializeFromPersistentData<T>(string fileName, out T result)
-        {
-            return TryDeserialize(Path.Combine(Application.persistentDataPath, fileName), out result);
-        }
-
-        public T DeserializeFromResources<T>(string fileName)
-        {
-            TryDeserialize(Path.Combine(Application.dataPath, "Resources", fileName), out T result);
-            return result;
         }
     }
 }
