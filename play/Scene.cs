@@ -1,7 +1,7 @@
 // The game's one scene, built in code as the engine would load it from the editor's scene file (which is not part
 // of the scripts): every MonoBehaviour of the build on the objects its code expects, each serialized field it reads
 // filled, each button named after its handler with its onClick wired to it, and the assets in their plainest form
-// with blank placeholder art. play/README.md lists the object names. GameplayScene.Build (cells, tower, chunk
+// with blank placeholder art. The README lists the object names. GameplayScene.Build (cells, tower, chunk
 // templates) runs last.
 using System;
 using System.Collections.Generic;

@@ -84,7 +84,7 @@ namespace UnityEngine
         {
             WaitForSeconds _ => Time.s_Time >= waitUntil - 1e-6,
             Coroutine c => c.done,
-            WWW w => w.isDone,
+            WWW w => w.WaitDone(),
             _ => true
         };
 

@@ -1,5 +1,6 @@
 // Plain stand-in for Unity's engine: WWW, a real HTTP GET that never leaves this machine. GAME_WWW_BASE (a loopback address,
 // e.g. http://127.0.0.1:8080) replaces the url's scheme, host and port; without it the request fails at once with "no network".
+// Simulated frames run faster than real time, so a coroutine that yields the request resumes once it has really ended.
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -10,6 +11,7 @@ namespace UnityEngine
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         volatile bool done;
+        readonly Task request;
 
         public string url { get; }
         public string error { get; private set; }
@@ -27,7 +29,7 @@ namespace UnityEngine
                 done = true;
                 return;
             }
-            Task.Run(() => Get(baseUrl.TrimEnd('/') + u.PathAndQuery));
+            request = Task.Run(() => Get(baseUrl.TrimEnd('/') + u.PathAndQuery));
         }
 
         async Task Get(string target)
@@ -40,6 +42,13 @@ namespace UnityEngine
             }
             catch (Exception e) { error = e.Message; }
             done = true;
+        }
+
+        /// <summary>Blocks until the request has ended (the client's timeout bounds it); true then.</summary>
+        internal bool WaitDone()
+        {
+            request?.Wait();
+            return done;
         }
 
         public void Dispose() { }
