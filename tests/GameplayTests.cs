@@ -298,6 +298,7 @@ namespace Tests
                 }
             }
             Assert.Equal(steps, seen);
+            Assert.Single(EngineHost.Log, l => l.Contains(" <- tutorial 2,"));
             Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("ERROR: "));
             Assert.Equal(1, PlayerPrefs.GetInt(GameController.TutorialPlayedKey));
             Assert.True(Shown("DistancePassed"));

@@ -163,14 +163,10 @@ namespace Assets.Scripts.Level
 
 		/// <summary>
 		/// Uses the tutorial template by index; the items asked for lie across whole rows, so the
-		/// player meets them in any lane. While the wall-hit step runs, its obstacle chunk (2)
-		/// replaces the plain one (1), so the step can always be completed.
+		/// player meets them in any lane.
 		/// </summary>
 		public void GenerateTutorialChunk(ChunkParameters chunkParameters, int chunkHeight, int chunkTemplateIndex, bool wallHitTutorial)
 		{
-			if (wallHitTutorial && chunkTemplateIndex == 1)
-				chunkTemplateIndex = 2;
-
 			Generate(tutorialTemplates[chunkTemplateIndex], chunkParameters, chunkHeight, true);
 		}
 
@@ -458,13 +454,7 @@ namespace Assets.Scripts.Level
 				case 'o': return CellType.Pit;
 				case 'T': return CellType.TopStuff;
 				case 'c': return CellType.Cube;
-				case '$': return CellType.Coin;
-				case 'C': return CellType.Chest;
-				case 'r': return CellType.RollingObstacle;
 				case 't': return CellType.TrapObstacle;
-				case 's': return CellType.ShovelBonus;
-				case 'm': return CellType.SlowMotionBonus;
-				case 'g': return CellType.GhostBonus;
 			}
 
 			if (symbol >= '1' && symbol <= '9')
