@@ -1,5 +1,6 @@
 // Plain stand-in for Unity's engine: WWW, a real HTTP GET that never leaves this machine. GAME_WWW_BASE (a loopback address,
 // e.g. http://127.0.0.1:8080) replaces the url's scheme, host and port; without it the request fails at once with "no network".
+// Redirects are not followed and no proxy is used, so the request stays on this machine.
 // Simulated frames run faster than real time, so a coroutine that yields the request resumes once it has really ended.
 using System;
 using System.Net.Http;
@@ -7,20 +8,19 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class WWW : IDisposable
+    public class WWW
     {
-        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        static readonly HttpClient client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseProxy = false })
+        {
+            Timeout = TimeSpan.FromSeconds(10)
+        };
         volatile bool done;
         readonly Task request;
 
-        public string url { get; }
         public string error { get; private set; }
-        public string text { get; private set; } = "";
-        public bool isDone => done;
 
         public WWW(string url)
         {
-            this.url = url;
             var baseUrl = Environment.GetEnvironmentVariable("GAME_WWW_BASE");
             if (string.IsNullOrEmpty(baseUrl) || !Uri.TryCreate(baseUrl, UriKind.Absolute, out var b) || !b.IsLoopback
                 || !Uri.TryCreate(url, UriKind.Absolute, out var u))
@@ -37,7 +37,6 @@ namespace UnityEngine
             try
             {
                 using var response = await client.GetAsync(target);
-                text = await response.Content.ReadAsStringAsync();
                 if (!response.IsSuccessStatusCode) error = $"{(int)response.StatusCode} {response.ReasonPhrase}";
             }
             catch (Exception e) { error = e.Message; }
@@ -50,7 +49,5 @@ namespace UnityEngine
             request?.Wait();
             return done;
         }
-
-        public void Dispose() { }
     }
 }
