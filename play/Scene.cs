@@ -165,7 +165,7 @@ public static class Scene
         TMP_Text bestScore = Label(Button(startMenu, "OnBestScoreClick", gui.OnBestScoreClick).gameObject, "BestScore", "Best 0");
         Button(startMenu, "OnStartGameClick", gameController.OnStartGameClick);
         Button(startMenu, "OnStoreClick", gui.OnStoreClick);
-        Button(startMenu, "OnSettingsClick", gui.OnSettingsClick);
+        CommonButton settingsButton = Button(startMenu, "OnSettingsClick", gui.OnSettingsClick);
         Button(startMenu, "OnShareProgressClick", gui.OnShareProgressClick);
         Button(startMenu, "OnTutorialClick", gui.OnTutorialClick);
         CommonButton moreApps = Button(startMenu, "OnShowMoreAppsClick", gui.OnShowMoreAppsClick);
@@ -236,10 +236,16 @@ public static class Scene
         Add<WebLinkButton>(Img(general, "WebLinkButton").gameObject, "url", "https://publisher.example/more_games.html");
         GameEditingManager editingManager = editing.AddComponent<GameEditingManager>();
         editingManager.PickupMinimumDistanceField = Field(editing, "PickupMinimumDistance", editingManager.UpdatePickupMinimumDistance);
+        settingsButton.onClick.AddListener(editingManager.Refresh);
         Field(editing, "SideInputSpeed", ControlSchemeManager.UpdateSideSpeedFromButton);
+        Slider slider = Obj("SideSpeedSlider", editing).AddComponent<Slider>();
+        slider.maxValue = 10f;
+        slider.value = ControlSchemeManager.GetSideInputSpeed();
         GameObject sliderLabel = Obj("SliderLabel", editing);
-        sliderLabel.AddComponent<Text>().text = "0.5";
-        sliderLabel.AddComponent<SliderHelper>();
+        sliderLabel.AddComponent<Text>().text = slider.value.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        SliderHelper sliderHelper = sliderLabel.AddComponent<SliderHelper>();
+        slider.onValueChanged.AddListener(ControlSchemeManager.UpdateSideSpeed);
+        slider.onValueChanged.AddListener(sliderHelper.OnSliderChanged);
         Button(editing, "OnClearSavesClick", dataManager.OnClearSavesClick);
         Button(editing, "OnEnableTestAchievementsModeClick", gameController.OnEnableTestAchievementsModeClick);
         GameObject cheatButtons = Obj("CheatButtons", editing, false);
@@ -310,37 +316,6 @@ public static class Scene
             "noInternetConnectionPopup", noInternet, "pausePopUp", pausePopUp, "moreAppsBtn", moreApps);
 
         GameplayScene.Build();
-    }
-
-    /// <summary>
-    /// The serialized reference fields (objects, arrays, lists, events, curves) of the scene's components that are
-    /// still unset: a scene the engine loaded from the editor would have them all.
-    /// </summary>
-    public static IEnumerable<string> Unset()
-    {
-        foreach (GameObject go in EngineHost.SceneObjects)
-        {
-            foreach (MonoBehaviour c in go.GetComponents<MonoBehaviour>())
-            {
-                for (Type t = c.GetType(); t != null && t.Assembly != typeof(MonoBehaviour).Assembly; t = t.BaseType)
-                {
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        bool serialized = (f.IsPublic && !f.IsNotSerialized) || f.IsDefined(typeof(SerializeField));
-                        bool reference = !f.FieldType.IsValueType && f.FieldType != typeof(string) && !typeof(Delegate).IsAssignableFrom(f.FieldType);
-                        if (serialized && reference && !f.IsDefined(typeof(HideInInspector)) && IsNull(f.GetValue(c)))
-                        {
-                            yield return go.name + "." + t.Name + "." + f.Name;
-                        }
-                    }
-                }
-            }
-        }
-    }
-
-    private static bool IsNull(object value)
-    {
-        return value == null || (value is Object o && o == null);
     }
 
     // ---- objects

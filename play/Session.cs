@@ -179,11 +179,20 @@ public static class Session
     {
         string error = Target(name, out GameObject go, false);
         InputField field = go != null ? go.GetComponent<InputField>() : null;
-        if (error == null && field == null)
+        Slider slider = go != null ? go.GetComponent<Slider>() : null;
+        if (error == null && field == null && slider == null)
         {
-            error = name + " is no input field";
+            error = name + " is no input field or slider";
         }
-        if (error == null)
+        if (error == null && slider != null)
+        {
+            if (!float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
+            {
+                return "not a number: " + text;
+            }
+            slider.value = value;
+        }
+        else if (error == null)
         {
             field.text = text;
             field.onEndEdit.Invoke(text);
@@ -203,7 +212,7 @@ public static class Session
         return null;
     }
 
-    /// <summary>The screen as text: state, labels and input fields shown, buttons that take a tap, the run.</summary>
+    /// <summary>The screen as text: state, labels, input fields and sliders shown, buttons that take a tap, the run.</summary>
     public static string Show()
     {
         var sb = new StringBuilder();
@@ -223,9 +232,14 @@ public static class Session
         {
             string text = go.GetComponent<TMP_Text>()?.text ?? go.GetComponent<Text>()?.text;
             InputField field = go.GetComponent<InputField>();
+            Slider slider = go.GetComponent<Slider>();
             if (field != null)
             {
                 sb.AppendLine("  " + go.name + ": [" + field.text + "]");
+            }
+            else if (slider != null)
+            {
+                sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "  {0}: {1} <{2:0.##}> {3}", go.name, slider.minValue, slider.value, slider.maxValue));
             }
             else if (!string.IsNullOrEmpty(text))
             {

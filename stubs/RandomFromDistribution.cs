@@ -6,13 +6,12 @@ public static class RandomFromDistribution
 {
     public enum Direction_e
     {
-        Right,
-        Left
+        Right
     }
 
     /// <summary>
-    /// exponent is the rate: Right puts the most weight at min, falling toward max; Left mirrors it. A rate of 0
-    /// is uniform, a negative rate leans the other way.
+    /// exponent is the rate: Right puts the most weight at min, falling toward max. A rate of 0 is uniform, a
+    /// negative rate leans the other way.
     /// </summary>
     public static float RandomRangeExponential(float min, float max, float exponent, Direction_e direction)
     {
@@ -27,6 +26,6 @@ public static class RandomFromDistribution
         if (double.IsNaN(offset))
             offset = 0;
         offset = Math.Min(Math.Max(offset, 0), Math.Max(range, 0));
-        return (float)(direction == Direction_e.Right ? min + offset : max - offset);
+        return (float)(min + offset);
     }
 }

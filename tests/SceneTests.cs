@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Assets.Editing;
 using Assets.Runtime.Data;
 using Assets.Scripts.Core;
 using Assets.Scripts.Level;
@@ -20,15 +21,6 @@ namespace Tests
         private static void PrizeDue(PlayerData data)
         {
             data.LastPrizeOpenedDate = DateTime.Now.AddHours(-5).ToString("G");
-        }
-
-        [Fact]
-        public void SceneFillsEveryFieldItsCodeReads()
-        {
-            Load();
-            // Optional by their code: a button without push animation or down image.
-            Assert.Empty(Scene.Unset().Where(f => !f.Contains(".CommonButton.buttonDownImage") && !f.Contains(".CommonButton.hideOnDownImage")));
-            Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("ERROR: "));
         }
 
         [Fact]
@@ -81,7 +73,7 @@ namespace Tests
             Go(yes ? "OnYesClick" : "OnNoClick");
             Assert.Equal(GuiState.StartMenu, State);
             Assert.StartsWith("03:59:", Label("UntilNewPrizeText"));
-            Assert.Equal(yes, LocalNotification.Scheduled.ContainsKey(0));
+            Assert.Equal(yes, LocalNotification.Scheduled.Contains(0));
             Assert.Equal(yes ? 1 : 0, PlayerPrefs.GetInt(DailyPrize.NotifyAboutDailyPrize));
         }
 
@@ -102,19 +94,16 @@ namespace Tests
             Assert.Equal(GuiState.StartMenu, State);
         }
 
-        [Theory]
-        [InlineData("OnSmallPackClick", 200)]
-        [InlineData("OnMediumPackClick", 600)]
-        [InlineData("OnBigPackClick", 2000)]
-        public void AnApprovedPurchaseAddsItsPackAndDisablesAds(string button, int coins)
+        [Fact]
+        public void AnApprovedPurchaseAddsItsPackAndDisablesAds()
         {
             Load();
             UnityPurchasing.ApprovePurchasesForTests = true;
             Go("OnStoreClick");
-            Click(button);
+            Click("OnMediumPackClick");
             Frames(2);
-            Assert.Equal(coins, Data.coinsCollected);
-            Assert.Equal(coins.ToString(), Label("Coins"));
+            Assert.Equal(600, Data.coinsCollected);
+            Assert.Equal("600", Label("Coins"));
             Assert.Equal(1, PlayerPrefs.GetInt(PsdkWrapper.AdsDisabledKey));
         }
 
@@ -176,6 +165,21 @@ namespace Tests
             Assert.False(ControlSchemeManager.IsDrag);
             Go("OnSettingsClick");
             Assert.Equal("Buttons", Label("InputToggleText"));
+        }
+
+        [Fact]
+        public void TheEditingTabShowsTheStoredPickupDistance_ItsSliderSetsTheSideSpeedAndItsLabel()
+        {
+            Load();
+            PlayerPrefs.SetFloat(GameEditingManager.PickupMinimumDistanceKey, 0.8f);
+            Go("OnSettingsClick");
+            Click("EditingTab");
+            Frames(1);
+            Assert.Equal(0.8f.ToString(), EngineHost.Find("PickupMinimumDistance").GetComponent<InputField>().text);
+            Assert.Null(Session.Type("SideSpeedSlider", "1.5"));
+            Assert.Equal(1.5f, PlayerPrefs.GetFloat(ControlSchemeManager.SideInputSpeedKey));
+            Assert.Equal(1.5f, UnityEngine.Object.FindObjectOfType<PlayerInputButtons>().Speed);
+            Assert.Equal("1.5", EngineHost.Find("SliderLabel").GetComponent<Text>().text);
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace UnityEngine.Purchasing
         /// <summary>The stand-in is no particular store, so the store-specific id is the product id.</summary>
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
-            products.Add(new ProductDefinition(id, id, type));
+            products.Add(new ProductDefinition(id, id));
             return this;
         }
     }

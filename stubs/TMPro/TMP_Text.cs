@@ -1,5 +1,5 @@
-// Stands in for TextMeshPro's text components (TMPro.TMP_Text and TextMeshProUGUI): they keep their text, font size
-// and colour; nothing is drawn.
+// Stands in for TextMeshPro's text components (TMPro.TMP_Text and TextMeshProUGUI): they keep their text and font size;
+// nothing is drawn.
 using UnityEngine;
 
 namespace TMPro
@@ -8,7 +8,6 @@ namespace TMPro
     {
         [SerializeField] private string m_text = string.Empty;
         [SerializeField] private float m_fontSize = 36f;
-        [SerializeField] private Color m_fontColor = Color.white;
 
         public string text
         {
@@ -20,12 +19,6 @@ namespace TMPro
         {
             get => m_fontSize;
             set => m_fontSize = value;
-        }
-
-        public Color color
-        {
-            get => m_fontColor;
-            set => m_fontColor = value;
         }
 
         public void SetText(string text) => this.text = text;

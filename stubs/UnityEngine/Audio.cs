@@ -5,17 +5,13 @@ using UnityEngine.Audio;
 
 namespace UnityEngine
 {
-    public sealed class AudioClip : Object
-    {
-        public float length { get; internal set; }
-    }
+    public sealed class AudioClip : Object { }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
         public bool loop { get; set; }
-        public float volume { get; set; } = 1;
         public bool isPlaying { get; private set; }
 
         public void Play()
@@ -28,7 +24,6 @@ namespace UnityEngine
         {
             if (clip is not null) EngineHost.Write("[audio] play " + clip.name);
         }
-        public void PlayOneShot(AudioClip clip, float volumeScale) => PlayOneShot(clip);
         bool paused;
         public void Stop() => isPlaying = paused = false;
         public void Pause() { if (isPlaying) { isPlaying = false; paused = true; } }
@@ -48,6 +43,5 @@ namespace UnityEngine.Audio
     public class AudioMixerGroup : Object
     {
         public AudioMixerGroup(string name) { this.name = name; }
-        public AudioMixer audioMixer { get; internal set; }
     }
 }

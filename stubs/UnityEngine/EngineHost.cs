@@ -46,7 +46,7 @@ namespace UnityEngine
 
         public static void Reset(int? seed = null)
         {
-            Unload(all: true);
+            Unload();
             objects.Clear(); components.Clear(); coroutines.Clear(); pendingDestroy.Clear();
             suspend = 0; reloadRequested = false; sceneBuild = null; pointer = Vector2.zero;
             Resources.Forget();
@@ -118,7 +118,7 @@ namespace UnityEngine
             if (reloadRequested)
             {
                 reloadRequested = false;
-                Unload(all: false);
+                Unload();
                 objects.RemoveAll(g => g.m_Destroyed);
                 components.RemoveAll(c => c.m_Destroyed);
                 if (sceneBuild != null) LoadScene(sceneBuild);
@@ -228,9 +228,8 @@ namespace UnityEngine
             foreach (var co in coroutines) if (co.owner.m_Destroyed) co.done = true;
         }
 
-        /// <summary>A scene unload: every scene object (all, or those not kept by DontDestroyOnLoad) is destroyed.</summary>
-        static void Unload(bool all) =>
-            Kill(objects.Where(g => !g.m_Destroyed && !g.IsAsset && (all || !g.transform.root.gameObject.m_DontDestroy)).ToList());
+        /// <summary>A scene unload: every scene object is destroyed.</summary>
+        static void Unload() => Kill(objects.Where(g => !g.m_Destroyed && !g.IsAsset).ToList());
 
         // ---- messages ----
 
@@ -297,22 +296,20 @@ namespace UnityEngine
         public static void PointerDown(GameObject go, Vector2 position)
         {
             pointer = position;
-            Handlers<IPointerDownHandler>(go, h => h.OnPointerDown(new PointerEventData { position = position, pressPosition = position }));
+            Handlers<IPointerDownHandler>(go, h => h.OnPointerDown(new PointerEventData { position = position }));
         }
 
         public static void PointerUp(GameObject go, Vector2 position, Vector2 delta)
         {
-            var press = pointer;
             pointer = position;
-            Handlers<IPointerUpHandler>(go, h => h.OnPointerUp(new PointerEventData { position = position, delta = delta, pressPosition = press }));
+            Handlers<IPointerUpHandler>(go, h => h.OnPointerUp(new PointerEventData { position = position, delta = delta }));
         }
 
         public static void Drag(GameObject go, Vector2 delta)
         {
-            var press = pointer;
             pointer += delta;
             var position = pointer;
-            Handlers<IDragHandler>(go, h => h.OnDrag(new PointerEventData { position = position, delta = delta, pressPosition = press }));
+            Handlers<IDragHandler>(go, h => h.OnDrag(new PointerEventData { position = position, delta = delta }));
         }
 
         /// <summary>PointerDown then PointerUp at the object's position, then its click handlers.</summary>
@@ -321,7 +318,7 @@ namespace UnityEngine
             Vector2 at = go is null ? Vector2.zero : (Vector2)go.transform.position;
             PointerDown(go, at);
             PointerUp(go, at, Vector2.zero);
-            Handlers<IPointerClickHandler>(go, h => h.OnPointerClick(new PointerEventData { position = at, pressPosition = at }));
+            Handlers<IPointerClickHandler>(go, h => h.OnPointerClick(new PointerEventData { position = at }));
         }
 
         public static void KeyDown(KeyCode key) => Input.down.Add(key);

@@ -7,7 +7,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool m_ActiveSelf = true, m_PrefabAsset, m_DontDestroy;
+        internal bool m_ActiveSelf = true, m_PrefabAsset;
         public Transform transform { get; internal set; }
         public string tag { get; set; } = "Untagged";
 
@@ -18,10 +18,6 @@ namespace UnityEngine
             transform = new Transform { gameObject = this };
             components.Add(transform);
             EngineHost.objects.Add(this);
-        }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
         }
 
         public GameObject gameObject => this;
@@ -46,17 +42,6 @@ namespace UnityEngine
         {
             foreach (var c in components) if (c is T t) return t;
             return default;
-        }
-        public Component GetComponent(Type type)
-        {
-            foreach (var c in components) if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (var c in components) if (c is T t) list.Add(t);
-            return list.ToArray();
         }
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
@@ -87,9 +72,6 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             if (type == typeof(RectTransform)) return transform as RectTransform ?? transform.ReplaceByRect();
-            foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (t != null && GetComponent(t) == null) AddComponent(t);
             var c = Attach(type);
             if (activeInHierarchy) EngineHost.Enable(c);
             return c;
@@ -102,14 +84,6 @@ namespace UnityEngine
             components.Add(c);
             EngineHost.components.Add(c);
             return c;
-        }
-
-        /// <summary>First active scene object with that name.</summary>
-        public static GameObject Find(string name)
-        {
-            foreach (var g in EngineHost.objects)
-                if (!g.m_Destroyed && g.name == name && g.activeInHierarchy && !g.IsAsset) return g;
-            return null;
         }
     }
 }

@@ -50,7 +50,6 @@ namespace UnityEngine
                 info.CreateObject = () => Activator.CreateInstance(type, true);
         }
 
-        public static string ToJson(object obj) => ToJson(obj, false);
         public static string ToJson(object obj, bool prettyPrint) =>
             obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? pretty : options);
 
@@ -59,22 +58,6 @@ namespace UnityEngine
         {
             if (string.IsNullOrEmpty(json)) return null;
             try { return JsonSerializer.Deserialize(json, type, options); }
-            catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
-        }
-
-        /// <summary>Overwrites the fields named in the JSON, leaving the others as they are.</summary>
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            try
-            {
-                using var doc = JsonDocument.Parse(json);
-                var fields = SerializedFields(objectToOverwrite.GetType());
-                foreach (var p in doc.RootElement.EnumerateObject())
-                {
-                    var f = fields.Find(x => x.Name == p.Name);
-                    if (f != null) f.SetValue(objectToOverwrite, p.Value.Deserialize(f.FieldType, options));
-                }
-            }
             catch (JsonException e) { throw new ArgumentException("JSON parse error: " + e.Message, e); }
         }
     }

@@ -9,32 +9,19 @@ namespace UnityEngine
 {
     public class Object
     {
-        static int nextId;
         internal bool m_Destroyed;
         internal string m_Name = "";
-        readonly int instanceId = ++nextId;
 
         public virtual string name { get => m_Name; set => m_Name = value; }
-        public int GetInstanceID() => instanceId;
         public override string ToString() => $"{name} ({GetType().FullName})";
         public override bool Equals(object other) => ReferenceEquals(this, other);
-        public override int GetHashCode() => instanceId;
+        public override int GetHashCode() => base.GetHashCode();
 
         static bool IsNull(Object o) => o is null || o.m_Destroyed;
         public static bool operator ==(Object a, Object b) => IsNull(a) || IsNull(b) ? IsNull(a) && IsNull(b) : ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !IsNull(o);
 
-        public static Object Instantiate(Object original) => Clone(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Clone(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, false, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Clone(original, parent, false, position, rotation);
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, worldPositionStays, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, false, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, false, position, rotation);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent);
 
         /// <summary>Destroyed at the end of the frame, as Unity does.</summary>
         public static void Destroy(Object obj)
@@ -42,12 +29,6 @@ namespace UnityEngine
             if (IsNull(obj)) return;
             if (obj is Transform) { Debug.LogError("Destroying the transform component is not allowed."); return; }
             EngineHost.pendingDestroy.Add(obj);
-        }
-
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (go is not null) go.transform.root.gameObject.m_DontDestroy = true;
         }
 
         public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
@@ -58,18 +39,10 @@ namespace UnityEngine
             return null;
         }
 
-        static Object Clone(Object original, Transform parent, bool worldStays, Vector3? position, Quaternion? rotation)
+        static Object Clone(Object original, Transform parent)
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<Object, Object>();
-            if (original is ScriptableObject so)
-            {
-                var copy = ScriptableObject.CreateInstance(so.GetType());
-                map[so] = copy;
-                Cloner.CopyFields(so, copy, map, 0);
-                copy.name = so.name + "(Clone)";
-                return copy;
-            }
             var src = original as GameObject ?? ((Component)original).gameObject;
             GameObject clone;
             EngineHost.suspend++;
@@ -78,9 +51,7 @@ namespace UnityEngine
                 clone = Cloner.CloneTree(src, map);
                 foreach (var pair in map) Cloner.CopyObject(pair.Key, pair.Value, map);
                 clone.name = src.name + "(Clone)";
-                if (parent is not null) clone.transform.SetParent(parent, worldStays);
-                if (position.HasValue) clone.transform.position = position.Value;
-                if (rotation.HasValue) clone.transform.rotation = rotation.Value;
+                if (parent is not null) clone.transform.SetParent(parent, false);
             }
             finally { EngineHost.suspend--; }
             EngineHost.Activated(clone);

@@ -1,18 +1,14 @@
-// Plain stand-in for Unity's engine: rendering, particles, physics bodies and camera. They keep their state only; missing art
-// is a blank placeholder.
+// Plain stand-in for Unity's engine: rendering, particles, physics bodies and camera. Nothing is drawn or simulated; missing
+// art is a blank placeholder.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Texture : Object
-    {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-    }
+    public class Texture : Object { }
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     /// <summary>A blank placeholder sprite.</summary>
@@ -36,35 +32,17 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Material() { }
-        public Material(Material source) { name = source.name; color = source.color; }
         public Color color { get; set; } = Color.white;
     }
 
     public sealed class MaterialPropertyBlock
     {
-        internal readonly Dictionary<int, object> values = new Dictionary<int, object>();
-        public void SetTexture(int nameID, Texture value) => values[nameID] = value;
-        public void SetColor(int nameID, Color value) => values[nameID] = value;
+        public void SetTexture(int nameID, Texture value) { }
     }
 
     public class Renderer : Component
     {
-        readonly MaterialPropertyBlock block = new MaterialPropertyBlock();
-        Material m_Material;
-        public bool enabled { get; set; } = true;
-        public Material sharedMaterial { get => m_Material; set => m_Material = value; }
-        public Material material { get => m_Material ??= new Material(); set => m_Material = value; }
-        public void SetPropertyBlock(MaterialPropertyBlock properties)
-        {
-            block.values.Clear();
-            if (properties != null) foreach (var p in properties.values) block.values[p.Key] = p.Value;
-        }
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            dest.values.Clear();
-            foreach (var p in block.values) dest.values[p.Key] = p.Value;
-        }
+        public void SetPropertyBlock(MaterialPropertyBlock properties) { }
     }
 
     public class MeshRenderer : Renderer { }
@@ -72,30 +50,19 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         public Mesh mesh { get; set; }
-        public Mesh sharedMesh { get => mesh; set => mesh = value; }
     }
 
     public sealed class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public int particleCount { get; private set; }
-        public void Emit(int count) => particleCount += count;
-        public void Play(bool withChildren = true) => isPlaying = true;
-        public void Stop(bool withChildren = true) => isPlaying = false;
-        public void Clear(bool withChildren = true) => particleCount = 0;
+        public void Emit(int count) { }
+        public void Play(bool withChildren = true) { }
+        public void Stop(bool withChildren = true) { }
+        public void Clear(bool withChildren = true) { }
     }
 
-    public class Collider : Component
-    {
-        public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
-    }
+    public class Collider : Component { }
 
-    public class BoxCollider : Collider
-    {
-        public Vector3 size { get; set; } = Vector3.one;
-        public Vector3 center { get; set; }
-    }
+    public class BoxCollider : Collider { }
 
     public class Rigidbody : Component
     {
@@ -107,7 +74,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize { get; set; } = 5;
-        public bool orthographic { get; set; }
         /// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
         public static Camera main
         {

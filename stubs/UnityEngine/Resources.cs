@@ -16,11 +16,7 @@ namespace UnityEngine
         public override string ToString() => text;
     }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone => true;
-        public float progress => 1;
-    }
+    public class AsyncOperation : YieldInstruction { }
 
     public static class Resources
     {
@@ -52,22 +48,13 @@ namespace UnityEngine
                 case ".mixer":
                     var lines = File.ReadAllLines(file).Select(l => l.Trim()).Where(l => l.Length > 0).ToArray();
                     var mixer = new AudioMixer { name = lines.Length > 0 ? lines[0] : name };
-                    mixer.groups.AddRange(lines.Skip(1).Select(g => new AudioMixerGroup(g) { audioMixer = mixer }));
+                    mixer.groups.AddRange(lines.Skip(1).Select(g => new AudioMixerGroup(g)));
                     return mixer;
                 case ".wav": case ".ogg": case ".mp3":
-                    return new AudioClip { name = name, length = WavLength(file) };
+                    return new AudioClip { name = name };
                 default:
                     return new TextAsset(File.ReadAllText(file)) { name = name };
             }
-        }
-
-        /// <summary>Length of a PCM wav from its header; 0 for an empty placeholder or another format.</summary>
-        static float WavLength(string file)
-        {
-            var bytes = File.ReadAllBytes(file);
-            if (bytes.Length <= 44 || Path.GetExtension(file).ToLowerInvariant() != ".wav") return 0;
-            int byteRate = BitConverter.ToInt32(bytes, 28);
-            return byteRate > 0 ? (bytes.Length - 44) / (float)byteRate : 0;
         }
 
         public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();

@@ -15,10 +15,9 @@ namespace UnityEngine
         public static float unscaledTime => (float)s_Unscaled;
         public static float realtimeSinceStartup => (float)s_Unscaled;
         public static int frameCount => s_Frame;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get => s_TimeScale; set => s_TimeScale = value < 0 ? 0 : value; }
 
-        internal static void Reset() { s_Time = s_Unscaled = 0; s_Delta = 0; s_Frame = 0; s_TimeScale = 1; fixedDeltaTime = 0.02f; }
+        internal static void Reset() { s_Time = s_Unscaled = 0; s_Delta = 0; s_Frame = 0; s_TimeScale = 1; }
         internal static void Advance()
         {
             s_Frame++;

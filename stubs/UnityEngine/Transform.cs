@@ -25,14 +25,11 @@ namespace UnityEngine
             get => m_Parent is null ? localRotation : m_Parent.rotation * localRotation;
             set => localRotation = m_Parent is null ? value : Quaternion.Inverse(m_Parent.rotation) * value;
         }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 
         public Transform parent { get => m_Parent; set => SetParent(value, true); }
         public Transform root => m_Parent is null ? this : m_Parent.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public int GetSiblingIndex() => m_Parent is null ? 0 : m_Parent.children.IndexOf(this);
         public void SetAsLastSibling()
         {
             if (m_Parent is null) return;
@@ -40,7 +37,6 @@ namespace UnityEngine
             m_Parent.children.Add(this);
         }
 
-        public void SetParent(Transform parent) => SetParent(parent, true);
         public void SetParent(Transform parent, bool worldPositionStays)
         {
             if (ReferenceEquals(parent, m_Parent)) return;
@@ -62,21 +58,8 @@ namespace UnityEngine
             foreach (var child in children.ToArray()) child.SetParent(null, true);
         }
 
-        /// <summary>Finds a child by name, or by a path of names separated by '/'.</summary>
-        public Transform Find(string n)
-        {
-            Transform current = this;
-            foreach (var part in n.Split('/'))
-            {
-                current = current.children.Find(c => c.name == part);
-                if (current is null) return null;
-            }
-            return current;
-        }
-
         /// <summary>Rotates about an axis in local space; the rotation is stored only.</summary>
         public void Rotate(Vector3 axis, float angle) => localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
-        public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
 
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
@@ -106,12 +89,11 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         public Vector2 anchoredPosition { get; set; }
-        public Vector2 sizeDelta { get; set; }
 
         internal override void CopyLocal(Transform other)
         {
             base.CopyLocal(other);
-            if (other is RectTransform r) { anchoredPosition = r.anchoredPosition; sizeDelta = r.sizeDelta; }
+            if (other is RectTransform r) anchoredPosition = r.anchoredPosition;
         }
     }
 }

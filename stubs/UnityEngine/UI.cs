@@ -1,4 +1,4 @@
-// Plain stand-in for Unity's engine: the UI (UnityEngine.UI's Graphic, Image, Text, InputField, HorizontalLayoutGroup,
+// Plain stand-in for Unity's engine: the UI (UnityEngine.UI's Graphic, Image, Text, InputField, Slider, HorizontalLayoutGroup,
 // LayoutRebuilder; CanvasGroup and RectOffset). State only: nothing is drawn.
 using UnityEngine.Events;
 
@@ -14,9 +14,7 @@ namespace UnityEngine
     [System.Serializable]
     public class RectOffset
     {
-        public int left, right, top, bottom;
-        public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
+        public int left;
     }
 }
 
@@ -42,16 +40,25 @@ namespace UnityEngine.UI
     public class InputField : Behaviour
     {
         [System.Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [System.Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
         string m_Text = "";
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        /// <summary>Setting a different text raises onValueChanged, as Unity does.</summary>
-        public string text
+        public string text { get => m_Text; set => m_Text = value ?? ""; }
+    }
+
+    public class Slider : Behaviour
+    {
+        [System.Serializable] public class SliderEvent : UnityEvent<float> { }
+
+        float m_Value;
+        public float minValue { get; set; }
+        public float maxValue { get; set; } = 1;
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+        /// <summary>Setting a value clamps it to the range and raises onValueChanged when it changes, as Unity does.</summary>
+        public float value
         {
-            get => m_Text;
-            set { value ??= ""; if (m_Text == value) return; m_Text = value; onValueChanged.Invoke(value); }
+            get => m_Value;
+            set { value = Mathf.Clamp(value, minValue, maxValue); if (m_Value == value) return; m_Value = value; onValueChanged.Invoke(value); }
         }
     }
 
