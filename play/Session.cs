@@ -186,11 +186,7 @@ public static class Session
         }
         if (error == null && slider != null)
         {
-            if (!float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
-            {
-                return "not a number: " + text;
-            }
-            slider.value = value;
+            slider.value = Number(text);
         }
         else if (error == null)
         {
