@@ -111,6 +111,8 @@ namespace Tests
             Assert.Contains(Built(), l => l.Contains("<- chunk 2") || l.Contains("<- chunk 3"));
             Assert.Contains(Built(), l => l.EndsWith("stage Snow"));
             Assert.True(ThemesLocator.IsCurrentTheme(StageType.Snow));
+            ThemesContainer themes = Get<ThemesContainer>(ThemesPool.Instance, "themesContainer");
+            Assert.Same(themes.stages.Find(s => s.stageType == StageType.Snow).backgroundTexture, ThemesLocator.GetCurrentStageData().backgroundTexture);
             Assert.True(LevelMover.forwardSpeed > Scene.Settings.startSpeed);
             Assert.True(int.Parse(Label("Distance").Split('>').Last()) > 90);
             Assert.DoesNotContain(EngineHost.Log, l => l.StartsWith("ERROR: "));
@@ -140,6 +142,9 @@ namespace Tests
         public void Steering_PicksUpWhatLiesInTheLane_ACubeGrowsTheTower_ACoinAndAChestPay()
         {
             StartRun();
+            CoinsCounter counter = GuiController.Instance.GetComponent<CoinsCounter>();
+            counter.enabled = false;
+            counter.enabled = true;
             int coins = Data.coinsCollected;
             Place(CellType.Cube, 6, 4);
             Place(CellType.Coin, 6, 5);
@@ -311,6 +316,77 @@ namespace Tests
             Assert.DoesNotContain(EngineHost.Log.Skip(from), l => l.Contains("Tutorial Controller:Resetting Tutorial"));
             Assert.Contains(Built(from), l => l.StartsWith("Chunk Generator::Chunk1 <- chunk "));
             Assert.False(Shown("TutorialText"));
+        }
+
+        [Fact]
+        public void TutorialRestartedAfterAStep_TheFirstStepShowsItsMessageOnce()
+        {
+            Load();
+            StartFromMenu();
+            Until(() => Shown("TutorialText"));
+            Assert.Null(Session.Drag("PlayField", 100f));
+            Assert.Null(Session.Drag("PlayField", -100f));
+            Go("OnPauseClick", 1f);
+            Go("PauseScreen.OnHomeClick", 2f);
+            StartFromMenu();
+            Until(() => Shown("TutorialText"));
+            Click("PlayField");
+            Room(6);
+            Place(CellType.Chest, 4, 5);
+            Seconds(0.5f);
+            Assert.False(Shown("TutorialText"));
+        }
+
+        [Fact]
+        public void ChunkMap_ADeeperMapGrowsTheGrid_GroundBesideAPitInTheSecondLastColumnOrSecondRowGetsItsEdge()
+        {
+            Load();
+            ChunkMap chunk = EngineHost.Find("Chunk0").GetComponent<ChunkMap>();
+            var cells = new Cell[9, 120];
+            for (int x = 0; x < 9; x++)
+            {
+                for (int z = 0; z < 120; z++)
+                {
+                    cells[x, z] = new Cell { cellType = x == 3 && z == 110 ? CellType.Pit : CellType.Empty };
+                }
+            }
+            chunk.SetNewParams(cells, 120, 2);
+            Assert.Equal(CellType.Pit, chunk.cellMap[3, 110].cellType);
+            Assert.Equal(GroundType.Cube2, chunk.DefineGroundMesh(new Vector3(2, 0, 110)));
+            chunk.cellMap[8, 5].cellType = CellType.Pit;
+            Assert.Equal(GroundType.Cube2, chunk.DefineGroundMesh(new Vector3(7, 0, 5)));
+            chunk.cellMap[4, 0].cellType = CellType.Pit;
+            Assert.Equal(GroundType.Cube6, chunk.DefineGroundMesh(new Vector3(4, 0, 1)));
+        }
+
+        [Fact]
+        public void StartChunkEnd_AShovelReachesIntoTheNextChunk_WithNoChunkAheadThePlayerStaysOnTheLastUntilOneIsPlaced()
+        {
+            StartRun();
+            SetCubes(1000);
+            ChunkMap start = CurrentChunk;
+            ChunkMap[] ahead = Enumerable.Range(0, 4).Select(i => EngineHost.Find("Chunk" + i).GetComponent<ChunkMap>()).Where(c => c != start).ToArray();
+            ChunkMap next = ahead.Where(c => c.transform.localPosition.z > 0).OrderBy(c => c.transform.localPosition.z).First();
+            Until(() => PlayerRow == start.chunkDepth - 4);
+            ClearLane(3);
+            Place(CellType.ShovelBonus, 4, 2);
+            GameObject pit = Get<GameObject[]>(LevelGenerator.Instance.GetComponent<ChunkGenerator>(), "cellPrefabs")[(int)CellType.Pit].Spawn(next.transform, new Vector3(4, 0, 1));
+            next.cellMap[4, 1].cellType = CellType.Pit;
+            next.cellMap[4, 1].gameObject = pit;
+            Until(() => PlayerRow == start.chunkDepth - 1);
+            Assert.True(Get<bool>(pit.GetComponent<PitObstacleController>(), "filled"));
+            Assert.Equal(1000, Cubes);
+
+            Vector3[] placed = ahead.Select(c => c.transform.localPosition).ToArray();
+            Array.ForEach(ahead, c => c.transform.localPosition = new Vector3(0, 0, -1000));
+            Until(() => PlayerRow >= start.chunkDepth + 6);
+            Assert.Same(start, CurrentChunk);
+            for (int i = 0; i < ahead.Length; i++)
+            {
+                ahead[i].transform.localPosition = placed[i];
+            }
+            Until(() => CurrentChunk == next);
+            Assert.DoesNotContain(EngineHost.Log, l => l.Contains("Exception"));
         }
 
         [Fact]

@@ -45,12 +45,12 @@ namespace Tests
         {
             Load();
             Assert.Equal(GuiState.StartMenu, State);
-            Assert.InRange((DateTime.Parse(Data.LastPrizeOpenedDate) - DateTime.Now).TotalHours, 3.9, 4.0);
             Assert.False(Shown("UntilNewPrize"));
+            // Five hours after the install, the next launch finds the first prize due.
+            Relaunch(d => d.LastPrizeOpenedDate = DateTime.Parse(d.LastPrizeOpenedDate).AddHours(-5).ToString("G"));
+            Assert.Equal(GuiState.DailyPrize, State);
             Relaunch(d => d.LastPrizeOpenedDate = DateTime.Now.AddHours(-3).ToString("G"));
             Assert.Equal(GuiState.StartMenu, State);
-            Relaunch(PrizeDue);
-            Assert.Equal(GuiState.DailyPrize, State);
         }
 
         [Theory]

@@ -135,8 +135,8 @@ namespace Assets.Scripts.Core
 			
 			visibleTest.Clear ();
 
-			int endRow = Mathf.Min(playerRow + VisibleRange, currentChunkMap.chunkDepth - 1);
-			// endRow is exclusive, so the last row of the chunk is never scanned.
+			int endRow = Mathf.Min(playerRow + VisibleRange, currentChunkMap.chunkDepth);
+			// endRow is exclusive; the scan ends at the last row of the chunk.
 			for(int r = playerRow; r < endRow; r++)
 			{ 
 				// The grid is nine columns wide; column indices 0 to 8 are assumed throughout.
@@ -144,7 +144,7 @@ namespace Assets.Scripts.Core
 				{
 					if (currentChunkMap.cellMap [c, r].gameObject == null)
 					{
-						return false;
+						continue;
 					}
 					
 					visibleTest.Add (currentChunkMap.cellMap [c, r].gameObject.transform);
@@ -257,9 +257,9 @@ namespace Assets.Scripts.Core
 					}
 				}
 				// The player may run past the chunk end by the next chunk's transition depth
-				// before handing over; until then the step returns here with no chest or trap
-				// checks.
-				if (playerRow - (currentChunkMap.chunkDepth + nextChunkTransitionDepth) < 0)
+				// before handing over; until then, or while no chunk ahead is placed, the step
+				// returns here with no chest or trap checks.
+				if (nextChunkMap == null || playerRow - (currentChunkMap.chunkDepth + nextChunkTransitionDepth) < 0)
 				{
 					return;
 				}
@@ -460,7 +460,7 @@ namespace Assets.Scripts.Core
 			// Example: depth 6, chunk depth 20, player row 17 gives diff 3, so rows 17..19 here
 			// and rows 0..2 in the next chunk.
 			int newDepth = depth - diff;
-			List<PitObstacleController> nextPits = GetNearToPlayerPits (nearCellX, 0, newDepth, nextChunkMap);
+			List<PitObstacleController> nextPits = GetNearToPlayerPits (nearCellX, 0, newDepth, nextChunkMap ?? GetNextChunkMap());
 			
 			if (nextPits != null)
 				pits.AddRange (nextPits);
@@ -470,9 +470,9 @@ namespace Assets.Scripts.Core
 		private List<PitObstacleController> GetNearToPlayerPits(int nearCellX, int depthFrom, int depthTo, ChunkMap chunkMap)
 		{
 			int nextCellX = playerXIndex + nearCellX;
-			// Returns null for a column off the grid; the public overload then returns that null
-			// too.
-			if (nextCellX < 0 || nextCellX >= 9)
+			// Returns null for a column off the grid or no chunk ahead; the public overload then
+			// returns that null too, or skips it for the next chunk.
+			if (chunkMap == null || nextCellX < 0 || nextCellX >= 9)
 				return null;
 			
 			List<PitObstacleController> pits  = new List<PitObstacleController> ();

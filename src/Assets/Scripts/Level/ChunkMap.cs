@@ -56,16 +56,16 @@ namespace Assets.Scripts.Level
 			this.chunkTransitionDepth = chunkTransitionDepth;
 
 			// Copies only the field values, so later edits to newCellMap do not reach this chunk.
-			// newCellMap must be at least ChunkWidth wide and no deeper than cellMap holds.
+			// newCellMap must be at least ChunkWidth wide; a deeper one grows cellMap to its depth.
 			maxDepth = newCellMap.GetLength(1);
-			if (newCellMap.GetLength(1) < maxDepth)
-				cellMap = ChunkGenerator.ResizeArray<Cell>(cellMap, maxDepth, ChunkWidth);
+			if (cellMap.GetLength(1) < maxDepth)
+				cellMap = ChunkGenerator.ResizeArray<Cell>(cellMap, ChunkWidth, maxDepth);
 
 			for (int z = 0; z < ChunkWidth; z++)
 			{
 				for (int x = 0; x < maxDepth; x++)
 				{
-					Cell cell = cellMap[z, x];
+					Cell cell = cellMap[z, x] ?? (cellMap[z, x] = new Cell());
 					Cell newCell = newCellMap[z, x];
 
 					cell.cellType = newCell.cellType;
@@ -82,9 +82,9 @@ namespace Assets.Scripts.Level
 			// we check the left and back neighbors for pits
 			int x = Mathf.RoundToInt(localPosition.x);
 			int z = Mathf.RoundToInt(localPosition.z);
-			// The neighbor lookups need x + 1 and z - 1 in range. Cells in the last two columns
-			// and the first two rows fall through to the boundary rules below.
-			if (x + 1 < ChunkWidth - 1 && z - 1 > 0)
+			// The neighbor lookups need x + 1 and z - 1 in range. Cells in the last column and
+			// the first row fall through to the boundary rules below.
+			if (x + 1 < ChunkWidth && z - 1 >= 0)
 			{
 				Cell leftNeighbor = cellMap[x + 1, z];
 				Cell backNeighbor = cellMap[x, z - 1];

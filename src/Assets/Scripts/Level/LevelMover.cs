@@ -174,9 +174,9 @@ namespace Assets.Scripts.Level
 			if (playerData.distanceRecord < 5.0f)
 				return;
 
-			// The mark's z is set in level units: the tutorial offset plus the record divided by
+			// The mark's z is set in level units: the tutorial offset plus the record, divided by
 			// 0.2. For example, a record of 40 with no offset puts it at z 200.
-			previousRecordMark.transform.localPosition = new Vector3(0, 0, tutorialDistancePassed + (playerData.distanceRecord / DistanceModifier));
+			previousRecordMark.transform.localPosition = new Vector3(0, 0, (tutorialDistancePassed + playerData.distanceRecord) / DistanceModifier);
 			previousRecordMark.gameObject.SetActive(true);
 		}
 

@@ -39,7 +39,7 @@ namespace Assets.Scripts.Player
             _cameraTransform = Camera.main.transform;
         }
 
-        public void OnDisable()
+        public void OnDestroy()
         {
             EventsManager.OnRestart -= OnRestart;
         }

@@ -81,6 +81,7 @@ namespace Assets.Scripts.Themes
                     mesh = meshDictionary[stageData.meshId],
                     topStuff = themesContainer.topStuff.FirstOrDefault(t => t.stageType == stageData.stageType).mesh.ToArray(),
                     textureProperty = textureProperty1,
+                    backgroundTexture = stageData.backgroundTexture,
                     pitParticlesColor = stageData.pitParticlesColor,
                     backgroundColor = stageData.backgroundColor,
                     dustLightParticlesColor = stageData.dustLightParticlesColor,

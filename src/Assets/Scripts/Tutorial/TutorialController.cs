@@ -118,6 +118,7 @@ namespace Assets.Scripts.Tutorial
             
             levelGenerator.chunkHeight = 0;
             currentTutorialIndex = 0;
+            monitorCellForTutorial = false;
 
             // Old steps are reset before being replaced so their event subscriptions are removed.
             if (_tutorial_steps != null)

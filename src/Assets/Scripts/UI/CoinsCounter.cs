@@ -47,7 +47,7 @@ namespace Assets.Scripts.UI
             EventsManager.OnRestart += OnRestart;
         }
 
-        private void OnDisable()
+        private void OnDestroy()
         {
             EventsManager.OnAllDataLoaded -= this.OnAllDataLoaded;
             EventsManager.OnCoinCollected -= this.OnCoinCollected;

@@ -116,9 +116,7 @@ namespace Assets.Scripts.UI
                 return;
             }
 
-            // Stores scaled Time.time while the checks compare against Time.unscaledTime; the two
-            // differ once the time scale has not been 1.
-            this.clickedAt = Time.time;
+            this.clickedAt = Time.unscaledTime;
             // The state flips and listeners get the new value before the animation runs.
             this.toggleOn = !this.toggleOn;
             this.onClick.Invoke(this.toggleOn);

@@ -258,10 +258,10 @@ namespace Assets.Scripts.UI
 			{
 				// never been get any prize, so last gift date will be equal to current time
 				lastOpenDateNeverExist = true;
-				// On a fresh install the stored date is already the unlock time, so below it is
-				// not shifted by the restore period a second time.
+				// On a fresh install the install time is stored, so a later launch adds the restore
+				// period to it once; this launch counts from the unlock time set here.
 				lastOpenDate = DateTime.Now.AddHours(prizeRestorePeriodInHours); // if player install game he wait the time restore prize
-				playerData.LastPrizeOpenedDate = lastOpenDate.ToString("G");
+				playerData.LastPrizeOpenedDate = DateTime.Now.ToString("G");
 			}
 			
 			// here we can got gift or wait for timer restore...

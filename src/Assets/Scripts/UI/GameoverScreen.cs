@@ -97,6 +97,7 @@ namespace Assets.Scripts.UI
         private void OnDestroy()
         {
             EventsManager.OnRestart -= OnRestart;
+            PsdkSingleton<PsdkEventSystem>.Instance.onRewardedAdDidClosedWithResultEvent -= OnRewardVideoClosed;
         }
 
         private void OnRestart()

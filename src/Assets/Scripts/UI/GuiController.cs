@@ -266,9 +266,9 @@ namespace Assets.Scripts.UI
             }
 			else
 			{
-				// After more than 300 s in the background, a session-start ad is shown, but only
-				// outside gameplay.
-				if (Time.realtimeSinceStartup - appPausedAt > 300f)
+				// After more than 300 s (up to an hour) in the background, a session-start ad is
+				// shown, but only outside gameplay; after more than an hour the scene reloads.
+				if (Time.realtimeSinceStartup - appPausedAt > 300f && (Time.realtimeSinceStartup - appPausedAt) / 60 <= 60f)
 				{
 					if (!this.gameplay.gameObject.activeInHierarchy)
 					{

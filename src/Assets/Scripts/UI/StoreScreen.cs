@@ -60,6 +60,7 @@ namespace Assets.Scripts.UI
         private void OnDestroy()
         {
             EventsManager.OnAllDataLoaded -= OnAllDataLoaded;
+            PsdkSingleton<PsdkEventSystem>.Instance.onRewardedAdDidClosedWithResultEvent -= OnRewardVideoClosed;
         }
 
         private void OnAllDataLoaded(PlayerData playerData, GameSettingsData gameSettingsData)
