@@ -269,7 +269,7 @@ namespace Assets.Scripts.Core
 				passedChunksDepth += currentChunkMap.chunkDepth;
 				
 				ChunkMap oldMap = currentChunkMap;
-				currentChunkMap = nextChunkMap == null ? GetNextChunkMap() : nextChunkMap;
+				currentChunkMap = nextChunkMap;
 				chunkRecycler.RecycleChunk(oldMap);
 				passedChunksDepth += currentChunkMap.chunkTransitionDepth;
 				nextChunkMap = GetNextChunkMap();
