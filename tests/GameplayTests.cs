@@ -52,6 +52,10 @@ namespace Tests
             StartFromMenu();
         }
 
+        private static ChunkMap[] ChunkMaps => Enumerable.Range(0, 4).Select(i => EngineHost.Find("Chunk" + i).GetComponent<ChunkMap>()).ToArray();
+
+        private static GameObject Prefab(CellType type) => Get<GameObject[]>(LevelGenerator.Instance.GetComponent<ChunkGenerator>(), "cellPrefabs")[(int)type];
+
         private static ChunkMap CurrentChunk => Get<ChunkMap>(PlayerMapLinker.Instance, "currentChunkMap");
 
         private static int PlayerRow => Get<int>(PlayerMapLinker.Instance, "playerZIndex") - Get<int>(PlayerMapLinker.Instance, "passedChunksDepth");
@@ -68,8 +72,7 @@ namespace Tests
             ChunkMap chunk = CurrentChunk;
             int row = PlayerRow + rowsAhead;
             Assert.InRange(row, 1, chunk.chunkDepth - 1);
-            GameObject prefab = Get<GameObject[]>(LevelGenerator.Instance.GetComponent<ChunkGenerator>(), "cellPrefabs")[(int)type];
-            GameObject cell = prefab.Spawn(chunk.transform, new Vector3(lane, 0, row));
+            GameObject cell = Prefab(type).Spawn(chunk.transform, new Vector3(lane, 0, row));
             if (type == CellType.Wall)
             {
                 cell.GetComponent<PlayerTrigger>().height = height;
@@ -365,12 +368,12 @@ namespace Tests
             StartRun();
             SetCubes(1000);
             ChunkMap start = CurrentChunk;
-            ChunkMap[] ahead = Enumerable.Range(0, 4).Select(i => EngineHost.Find("Chunk" + i).GetComponent<ChunkMap>()).Where(c => c != start).ToArray();
+            ChunkMap[] ahead = ChunkMaps.Where(c => c != start).ToArray();
             ChunkMap next = ahead.Where(c => c.transform.localPosition.z > 0).OrderBy(c => c.transform.localPosition.z).First();
             Until(() => PlayerRow == start.chunkDepth - 4);
             ClearLane(3);
             Place(CellType.ShovelBonus, 4, 2);
-            GameObject pit = Get<GameObject[]>(LevelGenerator.Instance.GetComponent<ChunkGenerator>(), "cellPrefabs")[(int)CellType.Pit].Spawn(next.transform, new Vector3(4, 0, 1));
+            GameObject pit = Prefab(CellType.Pit).Spawn(next.transform, new Vector3(4, 0, 1));
             next.cellMap[4, 1].cellType = CellType.Pit;
             next.cellMap[4, 1].gameObject = pit;
             Until(() => PlayerRow == start.chunkDepth - 1);
@@ -418,7 +421,7 @@ namespace Tests
             EventsManager.OnPlayerMovedForward += rows.Add;
             EventsManager.OnChunkGenerated += p =>
             {
-                ChunkMap map = Enumerable.Range(0, 4).Select(i => EngineHost.Find("Chunk" + i).GetComponent<ChunkMap>()).First(c => c.transform.position == p);
+                ChunkMap map = ChunkMaps.First(c => c.transform.position == p);
                 placed.Add((map, map.transform.localPosition.z, map.chunkDepth, map.chunkTransitionDepth));
             };
             Seconds(15f);
@@ -434,7 +437,7 @@ namespace Tests
             Assert.True(handovers >= placed.Count - 2);
             Assert.All(Enumerable.Range(1, rows.Count - 1).Where(i => rows[i] < rows[i - 1]), i => Assert.Equal(1, rows[i]));
             float travelled = -LevelMover.Instance.transform.position.z;
-            foreach (ChunkMap map in Enumerable.Range(0, 4).Select(i => EngineHost.Find("Chunk" + i).GetComponent<ChunkMap>()))
+            foreach (ChunkMap map in ChunkMaps)
             {
                 Assert.True(map.transform.localPosition.z + map.chunkDepth > travelled - 30 || map.transform.childCount == 0);
             }
