@@ -13,14 +13,14 @@ public class ConsentFormManager : MonoBehaviour {
     /// </summary>
     private void OnEnable()
     {
-        foreach (var gameObject in buttonsNoConsent)
+        foreach (var button in buttonsNoConsent)
         {
-            gameObject.SetActive(!ShouldShowPrivacyPolicyOption);
+            button.SetActive(!ShouldShowPrivacyPolicyOption);
         }
         
-        foreach (var gameObject in buttonsConsent)
+        foreach (var button in buttonsConsent)
         {
-            gameObject.SetActive(ShouldShowPrivacyPolicyOption);
+            button.SetActive(ShouldShowPrivacyPolicyOption);
         }
     }
 

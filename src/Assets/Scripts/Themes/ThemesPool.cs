@@ -73,14 +73,14 @@ namespace Assets.Scripts.Themes
             {
                 var stageData = themesContainer.stages[i];
                 stagesOrder[i] =  stageData.stageType;
-                MaterialPropertyBlock textureProperty1 = new MaterialPropertyBlock();
-                textureProperty1.SetTexture(mainTex, stageData.texture);
+                MaterialPropertyBlock textureProperty = new MaterialPropertyBlock();
+                textureProperty.SetTexture(mainTex, stageData.texture);
                 stagesCache.Add(stageData.stageType, new StageDataWithMesh
                 {
                     stageType = stageData.stageType,
                     mesh = meshDictionary[stageData.meshId],
                     topStuff = themesContainer.topStuff.FirstOrDefault(t => t.stageType == stageData.stageType).mesh.ToArray(),
-                    textureProperty = textureProperty1,
+                    textureProperty = textureProperty,
                     backgroundTexture = stageData.backgroundTexture,
                     pitParticlesColor = stageData.pitParticlesColor,
                     backgroundColor = stageData.backgroundColor,

@@ -204,7 +204,7 @@ namespace Assets.Scripts.UI
             Image frontToShow = this.toggleOn ? this.toggleOnFront : this.toggleOffFront;
             Image backToShow = this.toggleOn ? this.toggleOnBack : this.toggleOffBack;
             Color fadeColor = Color.white;
-            Color showColor = Color.white; ;
+            Color showColor = Color.white;
             this.UpdateToggleText(this.toggleOn);
 
             fadeColor.a = 0;

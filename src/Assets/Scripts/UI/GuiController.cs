@@ -236,9 +236,9 @@ namespace Assets.Scripts.UI
 			{
 				obj.SetActive(false);
 			}
-			foreach (GameObject obj2 in show)
+			foreach (GameObject obj in show)
 			{
-				obj2.SetActive(true);
+				obj.SetActive(true);
 			}
 
 			// Unlike OnTransition, this always shows the green cross, because the target is always
@@ -346,9 +346,9 @@ namespace Assets.Scripts.UI
 			}
 			this.state = startState;
 			GameObject[] guiElementsAppear = this.states[this.state];
-			foreach (GameObject gameObject2 in guiElementsAppear)
+			foreach (GameObject gameObject in guiElementsAppear)
 			{
-				gameObject2.SetActive(true);
+				gameObject.SetActive(true);
 			}
 			base.StartCoroutine(this.FadeTransitionImage(1f, 0f, this.transitionFadeSpeed));
 		}

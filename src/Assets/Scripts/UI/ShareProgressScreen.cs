@@ -48,12 +48,12 @@ namespace Assets.Scripts.UI
 			for (int i = 0; i < this.progressDataContainer.progressIcons.Length; i++)
 			{
 				ProgressIconsData progressIconsData = this.progressDataContainer.progressIcons[i];
-				bool flag = this.playerData.unlockedSkins.Contains(progressIconsData.skinType);
-				this.progressImages[i].sprite = (flag ? progressIconsData.icon : progressIconsData.iconLocked);
+				bool skinUnlocked = this.playerData.unlockedSkins.Contains(progressIconsData.skinType);
+				this.progressImages[i].sprite = skinUnlocked ? progressIconsData.icon : progressIconsData.iconLocked;
 				// Locked skins show a "?" over the locked icon.
-				this.progressImages[i].GetComponentInChildren<TMP_Text>().text = flag ? string.Empty : "?";
+				this.progressImages[i].GetComponentInChildren<TMP_Text>().text = skinUnlocked ? string.Empty : "?";
 
-				if (flag)
+				if (skinUnlocked)
 					unlocked++;
             }
 
