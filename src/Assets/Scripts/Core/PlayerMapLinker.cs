@@ -228,9 +228,9 @@ namespace Assets.Scripts.Core
 			}
 			catch (Exception)
 			{
-				var sArgumentOutOfRange = string.Format("CheckNextCellTrigger exception, column:{0}, row: {1}, chunk: {2}", nearPlayerColumn, row, currentChunkMap);
-				TabTale.Plugins.PSDK.PsdkUtils.NativeLog(sArgumentOutOfRange);
-				UnityEngine.Debug.LogError(sArgumentOutOfRange);
+				var message = string.Format("CheckNextCellTrigger exception, column:{0}, row: {1}, chunk: {2}", nearPlayerColumn, row, currentChunkMap);
+				TabTale.Plugins.PSDK.PsdkUtils.NativeLog(message);
+				UnityEngine.Debug.LogError(message);
 				// Any failure reading the cell is treated as falling into a pit.
 				PlayerTowerController.Instance.OnPitFall(transform.position);
 			}
@@ -394,8 +394,8 @@ namespace Assets.Scripts.Core
 		{
 			// Iterates backwards so RemoveAt does not skip the following entry.
 			for (int i = playerPositionListeners.Count - 1; i >= 0; i--) {
-				ITriggeredByPlayer itbp = playerPositionListeners [i];
-				Transform t = itbp.GetTransform ();
+				ITriggeredByPlayer listener = playerPositionListeners [i];
+				Transform t = listener.GetTransform ();
 				// Listeners already behind the player are dropped without firing.
 				if (t.position.z < 0) {
 					playerPositionListeners.RemoveAt (i);
@@ -409,7 +409,7 @@ namespace Assets.Scripts.Core
 				}
 
 				if (Mathf.RoundToInt (t.position.x) == playerXIndex) {
-					itbp.OnPlayerEnter ();
+					listener.OnPlayerEnter ();
 					playerPositionListeners.RemoveAt (i);
 				}
 			}
@@ -418,8 +418,8 @@ namespace Assets.Scripts.Core
 		private void InvokeWallPlayerListeners()
 		{
 			for (int i = wallPlayerPositionListeners.Count - 1; i >= 0; i--) {
-				PlayerTrigger itbp = wallPlayerPositionListeners [i];
-				Transform t = itbp.GetTransform ();
+				PlayerTrigger listener = wallPlayerPositionListeners [i];
+				Transform t = listener.GetTransform ();
 				if (t.position.z < 0) {
 					wallPlayerPositionListeners.RemoveAt (i);
 					continue;
@@ -433,7 +433,7 @@ namespace Assets.Scripts.Core
 				}
 
 				if (Mathf.RoundToInt (t.position.x) == playerXIndex) {
-					itbp.OnPlayerEnter ();
+					listener.OnPlayerEnter ();
 					wallPlayerPositionListeners.RemoveAt (i);
 				}
 			}

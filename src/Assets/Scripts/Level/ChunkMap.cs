@@ -61,12 +61,12 @@ namespace Assets.Scripts.Level
 			if (cellMap.GetLength(1) < maxDepth)
 				cellMap = ChunkGenerator.ResizeArray<Cell>(cellMap, ChunkWidth, maxDepth);
 
-			for (int z = 0; z < ChunkWidth; z++)
+			for (int x = 0; x < ChunkWidth; x++)
 			{
-				for (int x = 0; x < maxDepth; x++)
+				for (int z = 0; z < maxDepth; z++)
 				{
-					Cell cell = cellMap[z, x] ?? (cellMap[z, x] = new Cell());
-					Cell newCell = newCellMap[z, x];
+					Cell cell = cellMap[x, z] ?? (cellMap[x, z] = new Cell());
+					Cell newCell = newCellMap[x, z];
 
 					cell.cellType = newCell.cellType;
 					cell.groundType = newCell.groundType;

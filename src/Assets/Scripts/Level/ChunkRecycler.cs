@@ -53,12 +53,12 @@ namespace Assets.Scripts.Level
 			}
 		}
 
-		public void RecycleChunk(ChunkMap ChunkMap)
+		public void RecycleChunk(ChunkMap chunkMap)
 		{
-			StartCoroutine(RecycleChunkMap(ChunkMap));
+			StartCoroutine(RecycleChunkMap(chunkMap));
 		}
 
-		private IEnumerator RecycleChunkMap(ChunkMap ChunkMap)
+		private IEnumerator RecycleChunkMap(ChunkMap chunkMap)
 		{
 			yield return delayBeforeRecycle;
 			// Waits while the game is stopped. If it stopped at any point, it waits one more
@@ -75,7 +75,7 @@ namespace Assets.Scripts.Level
 				yield return delayBeforeRecycle;
 			}
 
-			CollectChildrenToRecycle(ChunkMap.transform);
+			CollectChildrenToRecycle(chunkMap.transform);
 			// Raised once the chunk is queued, so the new chunk is generated from this point.
 			EventsManager.ChunkRecycled();
 

@@ -14,13 +14,13 @@ namespace Assets.Scripts.Player
         /// </summary>
         public static event Action<PointerEventData> PointerDownEvent = delegate { };
         private PlayerController playerController;
-        private float screenWidth;
+        private float inverseScreenWidth;
 
         public void Start()
         {
             // Reciprocal of the screen width, so a drag delta becomes a fraction of the screen:
             // 108 px on a 1080-wide screen gives 0.1. It is read once in Start.
-            screenWidth = 1f / Screen.width;
+            inverseScreenWidth = 1f / Screen.width;
             playerController = Singleton<PlayerController>.Instance;
         }
 
@@ -29,7 +29,7 @@ namespace Assets.Scripts.Player
             // Each handler ignores input unless the drag scheme is active.
             if (!ControlSchemeManager.IsDrag) return;
             playerController.HandleMovement = true;
-            playerController.MoveHorizontal(eventData.delta.x * screenWidth);
+            playerController.MoveHorizontal(eventData.delta.x * inverseScreenWidth);
         }
 
         public void OnPointerUp(PointerEventData eventData)

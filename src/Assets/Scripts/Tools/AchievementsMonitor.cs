@@ -29,7 +29,7 @@ namespace Assets.Scripts.Tools
         private const int SkyscraperUnlock = 40;
         private const int EquilibristUnlock = 30;
         private const int CircusActorUnlock = 20;
-        private const int FirstStuckUnlock = 10;
+        private const int FirstStackUnlock = 10;
 
         private const float ChampionUnlock = 800;
         private const float AthleteUnlock = 400;
@@ -175,7 +175,7 @@ namespace Assets.Scripts.Tools
                 return;
             }
 
-            if (collectedCubes >= FirstStuckUnlock)
+            if (collectedCubes >= FirstStackUnlock)
             {
                 socialWrapper.UnlockAchievement("ACHIEVEMENT_ID_FIRST_STACK");
                 return;

@@ -77,7 +77,7 @@ namespace Assets.Scripts.Tutorial
             EventsManager.TutorialStepCompleted();
         }
 
-        private void OnGhostCollected(Transform collectedCube)
+        private void OnGhostCollected(Transform collectedGhost)
         {
             collectedBubble = true;
         }

@@ -121,10 +121,10 @@ namespace Assets.Scripts.UI
             // Id 0 is cancelled first so only one repeating gift notification exists.
             ClearShedule();
 
-            TimeSpan calculatehFireTime = fireDate - DateTime.Now;
+            TimeSpan timeUntilFire = fireDate - DateTime.Now;
             // First fires at the next gift time, then every 24 hours; the delay in seconds is
             // truncated to whole seconds.
-            LocalNotification.SendRepeatingNotification(0, (long)calculatehFireTime.TotalSeconds, (long)TimeSpan.FromDays(1).TotalSeconds,
+            LocalNotification.SendRepeatingNotification(0, (long)timeUntilFire.TotalSeconds, (long)TimeSpan.FromDays(1).TotalSeconds,
                                                         NotificationTitle, text, Color.grey, false, false, true);
         }
 

@@ -58,9 +58,9 @@ namespace Assets.Scripts.UI
             }
 
 			// This is true only when more skins are unlocked than at the previous opening.
-			bool unclockedNewItem = unlocked > previouslyUnlocked;
+			bool unlockedNewItem = unlocked > previouslyUnlocked;
 			previouslyUnlocked = unlocked;
-			shareCollection.CollectionChanged(unclockedNewItem);
+			shareCollection.CollectionChanged(unlockedNewItem);
         }
 	}
 }
