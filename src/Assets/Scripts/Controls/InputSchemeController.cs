@@ -24,11 +24,10 @@ namespace Assets.Scripts.Controls
 
         private void HandleInputChange(bool drag_requested)
         {
-            // On means drag, off means side buttons. These strings must match the scheme names
-            // ControlSchemeManager expects.
+            // On means drag, off means side buttons.
             var target_scheme = drag_requested
-                ? "DefaultDrag"
-                : "SideInput";
+                ? ControlSchemeManager.DefaultDragKey
+                : ControlSchemeManager.SideInputKey;
 
             ControlSchemeManager.SetScheme(target_scheme);
         }

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Themes;
 using Assets.Scripts.Tools;
+using Assets.Scripts.UI;
 using TMPro;
 using TabTale.Plugins.PSDK;
 using UnityEngine;
@@ -127,10 +128,10 @@ namespace Assets.Scripts.Core
             };
             SavePlayerData();
 
-            PlayerPrefs.SetInt("NotifyAboutDailyPrize", 0);
+            PlayerPrefs.SetInt(DailyPrize.NotifyAboutDailyPrize, 0);
             PlayerPrefs.SetInt("publishing_service/are_ads_disabled", 0);
-            PlayerPrefs.SetInt("FirstPrizeReceived", 0);
-            PlayerPrefs.SetInt("TutorialPlayedKey", 0);
+            PlayerPrefs.SetInt(DailyPrize.FirstPrizeReceived, 0);
+            PlayerPrefs.SetInt(GameController.TutorialPlayedKey, 0);
             Application.Quit();
         }
 

@@ -118,8 +118,7 @@ namespace Assets.Scripts.Level
 			// Overwrites the record in playerData with the value stored locally, so playerData
 			// must already be loaded when this fires.
 			playerData.distanceRecord = PlayerPrefs.GetInt("best_score", 0);
-			string bestScoreText = string.Format("Best {0}", playerData.distanceRecord.ToString("#"));
-			bestScoreMainMenu.text = bestScoreText;
+			bestScoreMainMenu.text = string.Format("Best {0}", playerData.distanceRecord.ToString("#"));
 		}
 
 		private void OnStartGame()
@@ -293,8 +292,7 @@ namespace Assets.Scripts.Level
 			}
 
 			lastRunScore.text = distancePassed.ToString("#");
-			string bestScoreText = string.Format("Best {0}", playerData.distanceRecord.ToString("#"));
-			bestScoreMainMenu.text = bestScoreText;
+			bestScoreMainMenu.text = string.Format("Best {0}", playerData.distanceRecord.ToString("#"));
 			foreach (var label in bestDistanceScoreScreenshot)
 			{
 				label.text = playerData.distanceRecord.ToString("#");

@@ -187,7 +187,7 @@ namespace Assets.Scripts.Tutorial
             {
                 monitorCellForTutorial = false;
                 SubscribeToGameEvents(false);
-                PlayerPrefs.SetInt("TutorialPlayedKey", 1);
+                PlayerPrefs.SetInt(GameController.TutorialPlayedKey, 1);
                 PlayerPrefs.Save();
                 EventsManager.TutorialCompleted();
             }
